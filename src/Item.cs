@@ -8,11 +8,11 @@ public class Item : MonoBehaviour {
     public int healRegenation;
     public AudioClip soundEffect;
 
-    private void Awake() {
+    private void OnEnable() {
         // Layer-wide: items on the same layer never collide with each other.
         Physics2D.IgnoreLayerCollision(gameObject.layer, gameObject.layer, true);
         Physics2D.IgnoreLayerCollision(gameObject.layer, LayerMask.NameToLayer("Enemy Hit Box"), true);
-        // Awake runs once per instance, so the lifetime timer starts only on creation.
+        // OnEnable runs on every spawn from the pool, so each spawned item gets its lifetime.
         StartCoroutine("DestroySelf");
     }
 

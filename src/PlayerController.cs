@@ -143,10 +143,9 @@ public class PlayerController : MonoBehaviour
     {
         SmartPool.Spawn(ultimateEffect, transform.position, Quaternion.identity);
 
-        // Builds corners from the collider's offset and size only, in world coordinates, so the
-        // area does not follow the player's position.
-        Vector2 overlapPoint1 = new Vector2(ultimateHitBox.offset.x - (ultimateHitBox.size.x / 2), ultimateHitBox.offset.y + (ultimateHitBox.size.y / 2));
-        Vector2 overlapPoint2 = new Vector2(ultimateHitBox.offset.x + (ultimateHitBox.size.x / 2), ultimateHitBox.offset.y - (ultimateHitBox.size.y / 2));
+        // Builds corners from the collider's world center and size, so the area follows the player.
+        Vector2 overlapPoint1 = new Vector2(ultimateHitBox.bounds.center.x - (ultimateHitBox.size.x / 2), ultimateHitBox.bounds.center.y + (ultimateHitBox.size.y / 2));
+        Vector2 overlapPoint2 = new Vector2(ultimateHitBox.bounds.center.x + (ultimateHitBox.size.x / 2), ultimateHitBox.bounds.center.y - (ultimateHitBox.size.y / 2));
         Collider2D[] hitTargets = Physics2D.OverlapAreaAll(overlapPoint1, overlapPoint2, enemyLayerHitBox);
 
         foreach (Collider2D target in hitTargets)
@@ -156,6 +155,12 @@ public class PlayerController : MonoBehaviour
             {
                 // A fixed 1000 damage without knockback, meant to kill anything in range.
                 enemy.TakeDamage(1000, 0, transform.position.x, false);
+            }
+
+            BomberEnemy bomberEnemy = target.gameObject.GetComponent<BomberEnemy>();
+            if (bomberEnemy != null)
+            {
+                bomberEnemy.TakeDamage(1000, 0, transform.position.x, false);
             }
         }
     }
