@@ -284,6 +284,7 @@ namespace UnityEngine
             }
             foreach (GameObject o in doomed.ToArray()) if (!o.destroyed) Kill(o);
             doomed.Clear();
+            Disable();
             if (pendingScene >= 0)
             {
                 int next = pendingScene;
@@ -299,6 +300,7 @@ namespace UnityEngine
         {
             foreach (GameObject o in objects.ToArray())
                 if (!o.persistent && o.transform.parent is null && !o.destroyed) Kill(o);
+            Disable();
             int first = objects.Count;
             scene = buildIndex;
             building = true;
@@ -321,7 +323,6 @@ namespace UnityEngine
             o.destroyed = true;
             objects.Remove(o);
             o.transform.Attach(null);
-            Disable();
         }
 
         /// <summary>Awake (once) and OnEnable on an object that becomes active, then its children.</summary>
