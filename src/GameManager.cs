@@ -15,7 +15,7 @@ public class GameManager : MonoBehaviour
         {
             if (!PlayerPrefs.HasKey("CoinTotal"))
             {
-                PlayerPrefs.SetInt("CoinTotal", 772377230);
+                PlayerPrefs.SetInt("CoinTotal", 0);
             }
 
             return PlayerPrefs.GetInt("CoinTotal");
@@ -92,7 +92,10 @@ public class GameManager : MonoBehaviour
         if (instance == null)
             instance = this;
         else if (instance != this)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         DontDestroyOnLoad(gameObject);
 

@@ -9,6 +9,8 @@ using UnityEngine;
 public class MailBox : MonoBehaviour {
 
     private bool hasThrow;
+    private bool held;
+    private bool inReach;
     private float timeLife;
     private Animator animator;
     private Rigidbody2D rigidBody2D;
@@ -26,8 +28,8 @@ public class MailBox : MonoBehaviour {
     }
 
     private void Start() {
-        // None of the handlers checks which obstacle is meant, so every registered MailBox reacts
-        // to each event.
+        // Every MailBox hears each event: only the one in the player's reach is lifted, and only
+        // the held one is thrown or put down.
         obstacleHandDown = parameter => ObstacleHandDown();
         throwObstacle = parameter => Throw((Vector3)parameter);
         obstacleHandUp = parameter => ObstacleHandUp((PlayerController)parameter);
@@ -41,6 +43,7 @@ public class MailBox : MonoBehaviour {
         // Thiết lập thời gian tồn tại
         timeLife = 15f;
         hasThrow = false;
+        held = inReach = false;
         // Awake has already filled the component fields before the first OnEnable.
         rigidBody2D.isKinematic = false;
         spriteRenderer.sortingOrder = 1; 
@@ -65,6 +68,8 @@ public class MailBox : MonoBehaviour {
 
     // Ném chướng ngại vật
     private void Throw(Vector3 direction) {
+        if (!held) return;
+        held = false;
         EventManager.Trigger(EventID.TriggerHoldButton, false);
         hasThrow = true;
         transform.parent = null;
@@ -77,6 +82,8 @@ public class MailBox : MonoBehaviour {
 
     // Khi nhấc bỏ chướng ngại vật lên
     private void ObstacleHandUp(PlayerController player) {
+        if (!inReach) return;
+        held = true;
         // The timer stops while the obstacle is carried; it is not restarted on put-down.
         StopCoroutine("AutoDestroy");
         spriteRenderer.sortingOrder = 4;       
@@ -90,6 +97,8 @@ public class MailBox : MonoBehaviour {
 
     // Khi đặt chướng ngại vật xuống
     private void ObstacleHandDown() {
+        if (!held) return;
+        held = false;
         EventManager.Trigger(EventID.TriggerHoldButton, false);
         spriteRenderer.sortingOrder = 1;
         rigidBody2D.isKinematic = false;
@@ -122,8 +131,14 @@ public class MailBox : MonoBehaviour {
         }
     }
 
+    // The player's sensor for obstacles is on the "Holding" layer.
+    private void OnTriggerExit2D(Collider2D collider) {
+        if (collider.gameObject.layer == LayerMask.NameToLayer("Holding")) inReach = false;
+    }
+
     // Va chạm với nhân vật, gây sát thương
     private void OnTriggerEnter2D(Collider2D collider) {
+        if (collider.gameObject.layer == LayerMask.NameToLayer("Holding")) inReach = true;
         // Damage applies only while thrown; both enemy component types are checked, since an enemy
         // may have either one.
         if (collider.gameObject.tag == "Enemy" && hasThrow) {

@@ -334,9 +334,9 @@ public class PlayerController : MonoBehaviour
                 // 11% of the time.
                 bool critical = (Random.Range(0, 100) <= this.critical) ? true : false;
                 int damage = (critical) ? (basicDamage * 2) : basicDamage;
-                // The power is truncated before scaling: factor 1.5 at combo 1 gives (int)2.25 =
-                // 2, doubling damage.
-                enemy.TakeDamage((int)Mathf.Pow(comboFactor, combo + 1) * damage, 0, transform.position.x, critical);
+                // The damage is scaled and then truncated: factor 1.5 at combo 1 gives (int)(2.25 *
+                // 10) = 22.
+                enemy.TakeDamage((int)(Mathf.Pow(comboFactor, combo + 1) * damage), 0, transform.position.x, critical);
                 if (characterInfo.hitEffect != null)
                 {
                     GameObject hitEffectSpawnner = SmartPool.Spawn(characterInfo.hitEffect, transform.position, Quaternion.identity);
@@ -348,7 +348,7 @@ public class PlayerController : MonoBehaviour
             {
                 bool critical = (Random.Range(0, 100) <= this.critical) ? true : false;
                 int damage = (critical) ? (basicDamage * 2) : basicDamage;
-                bomberEnemy.TakeDamage((int)Mathf.Pow(comboFactor, combo + 1) * damage, 0, transform.position.x, critical);
+                bomberEnemy.TakeDamage((int)(Mathf.Pow(comboFactor, combo + 1) * damage), 0, transform.position.x, critical);
                 if (characterInfo.hitEffect != null)
                 {
                     GameObject hitEffectSpawnner = SmartPool.Spawn(characterInfo.hitEffect, transform.position, Quaternion.identity);

@@ -22,7 +22,7 @@ public class LevelTests
     {
         Game.ToLevel();
         Assert.Equal("Lv: 1", Game.Text("Level Text"));
-        Assert.Equal("772377230", Game.Text("Coin Text"));
+        Assert.Equal("0", Game.Text("Coin Text"));
         Assert.Equal("ribbon 0", Game.Find("Ribbon").GetComponent<Image>().sprite.name);
         Assert.Equal("3 / 3", Game.Text("Enemy Text"));
         Assert.Equal(1, Health);
@@ -86,17 +86,19 @@ public class LevelTests
 
         Game.Field(player, "critical", -1);
         Game.Run("tap Attack");
-        Assert.Equal("10", text.text);
-        Game.Run("wait 0.5", "tap Attack");
-        Assert.Equal("20", text.text);
+        Assert.Equal("15", text.text);
         Assert.False(text.GetComponent<Animator>().GetBool("Critical"));
 
         Game.Field(player, "critical", 99);
         Game.Run("wait 0.5", "tap Attack");
-        Assert.Equal("60", text.text);
+        Assert.Equal("45", text.text);
         Assert.True(text.GetComponent<Animator>().GetBool("Critical"));
+
+        Game.Field(player, "critical", -1);
         Game.Run("wait 0.5", "tap Attack");
-        Assert.Equal("10", text.text);
+        Assert.Equal("33", text.text);
+        Game.Run("wait 0.5", "tap Attack");
+        Assert.Equal("7", text.text);
         Assert.Equal(0, EnemyHealth(enemy));
     }
 
@@ -222,8 +224,22 @@ public class LevelTests
         Game.Run("hold Right 1");
         Assert.False(Game.Shown("Coin"));
         int coins = int.Parse(Game.Text("Coin Text"));
-        Assert.InRange(coins - 772377230, 25, 49);
+        Assert.InRange(coins, 25, 49);
         Assert.Equal(coins, PlayerPrefs.GetInt("CoinTotal"));
+    }
+
+    [Fact]
+    public void LoadingSceneLoadedAgainLeavesOneGameManagerToCountCoins()
+    {
+        Game.Start(seed: 2);
+        Game.Run("wait 2.2");
+        Application.LoadLevel((int)Scenes.Loading);
+        Game.Run("wait 2.3", "tap Play", "wait 0.1", "tap Level1", "wait 0.1");
+        ThrowMailBoxAtTheWalkers();
+        Game.Run("hold Right 2.6");
+        Assert.InRange(GameManager.instance.currentCoin, 25, 49);
+        Assert.Equal(GameManager.instance.currentCoin.ToString(), Game.Text("Coin Text"));
+        Assert.Equal(GameManager.instance.currentCoin, PlayerPrefs.GetInt("CoinTotal"));
     }
 
     [Fact]
@@ -255,17 +271,20 @@ public class LevelTests
     public void MailBoxIsLiftedAndThrownAtTheEnemies()
     {
         Game.ToLevel();
+        GameObject box = Game.Find("Mail Box"), other = Object.Instantiate(box, new Vector3(-5, 0.5f, 0), Quaternion.identity);
         Assert.False(Game.Shown("Hold"));
         Game.Run("hold Right 0.5");
         Assert.True(Game.Shown("Hold"));
         Game.Run("tap Hold", "wait 0.1");
-        Assert.Equal(Game.Find("Hand").transform.position.y, Game.Find("Mail Box").transform.position.y, 3);
+        Assert.Equal(Game.Find("Hand").transform.position.y, box.transform.position.y, 3);
         Game.Run("hold Left 0.25");
-        Assert.Equal(Game.X("Hand"), Game.X("Mail Box"), 3);
+        Assert.Equal(Game.X("Hand"), box.transform.position.x, 3);
 
         Game.Run("hold Right 0.02", "tap Hold", "wait 1");
         Assert.Equal("1 / 3", Game.Text("Enemy Text"));
-        Assert.False(Game.Shown("Mail Box"));
+        Assert.False(box.activeInHierarchy);
+        Assert.Equal(-5, other.transform.position.x, 3);
+        Assert.True(other.activeInHierarchy);
         Assert.False(Game.Shown("Hold"));
     }
 

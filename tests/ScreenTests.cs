@@ -96,14 +96,15 @@ public class ScreenTests
     public void ShopBuysAndChoosesACharacterThatTheLevelShows()
     {
         Game.Start();
+        PlayerPrefs.SetInt("CoinTotal", 3500);
         Game.Run("wait 2.2", "tap Shop", "wait 0.1");
-        Assert.Equal("772377230", Game.Text("Coin Text"));
+        Assert.Equal("3500", Game.Text("Coin Text"));
         Game.Run("tap Choose1");
         Assert.False(Game.Shown("Chosen1"));
 
         Game.Run("tap Buy1");
-        Assert.Equal("772374230", Game.Text("Coin Text"));
-        Assert.Equal(772374230, PlayerPrefs.GetInt("CoinTotal"));
+        Assert.Equal("500", Game.Text("Coin Text"));
+        Assert.Equal(500, PlayerPrefs.GetInt("CoinTotal"));
         Assert.Equal(1, PlayerPrefs.GetInt("CharacterUnlock"));
         Assert.Equal("Buy1 is hidden\n", Game.Run("tap Buy1"));
 
@@ -132,12 +133,13 @@ public class ScreenTests
     {
         string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-restart-" + System.Guid.NewGuid() + ".txt");
         Game.Start(prefs: prefs);
+        PlayerPrefs.SetInt("CoinTotal", 3500);
         Game.Run("wait 2.2", "tap Shop", "wait 0.1", "tap Buy1", "tap Choose1");
         PlayerPrefs.SetInt("LevelUnlock", 1);
 
         Game.Start(prefs: prefs);
         Game.Run("wait 2.2", "tap Shop", "wait 0.1");
-        Assert.Equal("772374230", Game.Text("Coin Text"));
+        Assert.Equal("500", Game.Text("Coin Text"));
         Assert.False(Game.Shown("Buy1"));
         Assert.True(Game.Shown("Chosen1"));
         Game.Run("tap Home", "wait 0.1", "tap Play", "wait 0.1");
