@@ -56,5 +56,4 @@ static class Game
 
     /// <summary>A private field of a script, as the inspector shows it.</summary>
     public static object Field(object target, string name) => target.GetType().GetField(name, Any).GetValue(target);
-    public static void Field(object target, string name, object value) => target.GetType().GetField(name, Any).SetValue(target, value);
 }

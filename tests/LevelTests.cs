@@ -84,17 +84,17 @@ public class LevelTests
         GameObject enemy = Enemy;
         Text text = enemy.GetComponentInChildren<Text>();
 
-        Game.Field(player, "critical", -1);
+        player.Set("critical", -1);
         Game.Run("tap Attack");
         Assert.Equal("15", text.text);
         Assert.False(text.GetComponent<Animator>().GetBool("Critical"));
 
-        Game.Field(player, "critical", 99);
+        player.Set("critical", 99);
         Game.Run("wait 0.5", "tap Attack");
         Assert.Equal("45", text.text);
         Assert.True(text.GetComponent<Animator>().GetBool("Critical"));
 
-        Game.Field(player, "critical", -1);
+        player.Set("critical", -1);
         Game.Run("wait 0.5", "tap Attack");
         Assert.Equal("33", text.text);
         Game.Run("wait 0.5", "tap Attack");
@@ -215,7 +215,7 @@ public class LevelTests
     {
         Game.ToLevel(seed: 2);
         ThrowMailBoxAtTheWalkers();
-        Game.Field(Player.GetComponent<PlayerController>(), "currentHealth", 50);
+        Player.GetComponent<PlayerController>().Set("currentHealth", 50);
         Game.Run("hold Right 1.6");
         Assert.False(Game.Shown("Potion"));
         Assert.Equal(0.8f, Health, 3);
@@ -247,7 +247,7 @@ public class LevelTests
     {
         Game.ToLevel(seed: 4);
         ThrowMailBoxAtTheWalkers();
-        Game.Field(Player.GetComponent<PlayerController>(), "currentHealth", 90);
+        Player.GetComponent<PlayerController>().Set("currentHealth", 90);
         Game.Run("hold Right 1.6");
         Assert.Equal(1, Health);
     }
@@ -314,7 +314,7 @@ public class LevelTests
     public void UltimateKillsTheEnemiesInItsBox()
     {
         Game.ToLevel();
-        Game.Field(Game.Find("Level Controller").GetComponent<LevelController>(), "furyShare", 1f);
+        Game.Find("Level Controller").GetComponent<LevelController>().Set("furyShare", 1f);
         Game.Run("wait 2.5", "tap Skill0", "tap Skill2", "tap Skill1", "wait 0.2");
         Assert.Equal("2 / 3", Game.Text("Enemy Text"));
         Assert.True(Game.Shown("Ultimate"));
@@ -332,7 +332,7 @@ public class LevelTests
     public void DeathLosesTheRoundAndStopsTheEnemies()
     {
         Game.ToLevel();
-        Game.Field(Player.GetComponent<PlayerController>(), "currentHealth", 5);
+        Player.GetComponent<PlayerController>().Set("currentHealth", 5);
         Assert.True(Game.Until(() => Game.Shown("Lose Dialog"), 5));
         Assert.Equal(0, Health);
         Assert.Equal("player dead at volume 1", Engine.lastSound);
