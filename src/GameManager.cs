@@ -191,7 +191,7 @@ public class GameManager : MonoBehaviour
         // Level 3 gives (3/2+1)*25 = 50, a reward of 50 to 74.
         minCoin = (currentLevel / 2 + 1) * baseCoin;
         maxCoin = minCoin + baseCoin;
-        Application.LoadLevel(4);
+        Application.LoadLevel((int)Scenes.Level);
     }
 
 
