@@ -96,7 +96,7 @@ public class BomberEnemy : MonoBehaviour
         animatorTextDamage.SetTrigger(critical ? "Critical" : "Show");
 
         Vector3 healthScale = healthBar.localScale;
-        healthScale.x = (float)currentHealth / (float)maxHealth;
+        healthScale.x = (float)currentHealth / maxHealth;
         healthBar.localScale = healthScale;
 
         int directionOffset = (playerPosition > transform.position.x) ? -1 : 1;

@@ -232,7 +232,7 @@ public class EnemyController : MonoBehaviour
 
         Vector3 healthScale = healthBar.localScale;
         // Health bar width is the remaining fraction, e.g. 30 of 120 gives a scale of 0.25.
-        healthScale.x = (float)currentHealth / (float)maxHealth;
+        healthScale.x = (float)currentHealth / maxHealth;
         healthBar.localScale = healthScale;
 
         // Pushes away from the attacker: -1 when the player stands to the right.
@@ -263,8 +263,8 @@ public class EnemyController : MonoBehaviour
         transform.localScale = scaler;
         // The first two children are re-flipped with the same scale, so they must exist in this
         // order.
-        transform.GetChild(0).transform.localScale = scaler;
-        transform.GetChild(1).transform.localScale = scaler;
+        transform.GetChild(0).localScale = scaler;
+        transform.GetChild(1).localScale = scaler;
     }
 
     private void Dead()

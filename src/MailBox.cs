@@ -92,7 +92,7 @@ public class MailBox : MonoBehaviour {
         rigidBody2D.isKinematic = true;
 
         transform.position = player.obstaclePosition.position;
-        transform.SetParent(player.gameObject.transform);   
+        transform.SetParent(player.transform);   
     }
 
     // Khi đặt chướng ngại vật xuống

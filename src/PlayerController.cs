@@ -332,7 +332,7 @@ public class PlayerController : MonoBehaviour
             {
                 // Random.Range(0,100) gives 0..99 and the test is inclusive, so critical 10 crits
                 // 11% of the time.
-                bool critical = (Random.Range(0, 100) <= this.critical) ? true : false;
+                bool critical = Random.Range(0, 100) <= this.critical;
                 int damage = (critical) ? (basicDamage * 2) : basicDamage;
                 // The damage is scaled and then truncated: factor 1.5 at combo 1 gives (int)(2.25 *
                 // 10) = 22.
@@ -346,7 +346,7 @@ public class PlayerController : MonoBehaviour
             BomberEnemy bomberEnemy = target.gameObject.GetComponent<BomberEnemy>();
             if (bomberEnemy != null)
             {
-                bool critical = (Random.Range(0, 100) <= this.critical) ? true : false;
+                bool critical = Random.Range(0, 100) <= this.critical;
                 int damage = (critical) ? (basicDamage * 2) : basicDamage;
                 bomberEnemy.TakeDamage((int)(Mathf.Pow(comboFactor, combo + 1) * damage), 0, transform.position.x, critical);
                 if (characterInfo.hitEffect != null)

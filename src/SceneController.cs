@@ -88,7 +88,7 @@ public class SceneController : MonoBehaviour {
             }
 
             if (useLoadingText) {
-                loadingText.text = (count).ToString() + "%";
+                loadingText.text = count.ToString() + "%";
             }
 
             // There are 101 steps of fakeTimeAmount / 100 in scaled time; with 5 s each step is
