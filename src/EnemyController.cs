@@ -279,8 +279,6 @@ public class EnemyController : MonoBehaviour
 
     private RaycastHit2D FindPlayer(float distance)
     {
-        RaycastHit2D hit = Physics2D.Raycast(raycastOrigin.position, new Vector2(transform.localScale.x, 0), distance, playerLayerHitBox);
-
-        return hit;
+        return Physics2D.Raycast(raycastOrigin.position, new Vector2(transform.localScale.x, 0), distance, playerLayerHitBox);
     }
 }
